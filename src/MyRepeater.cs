@@ -8,7 +8,7 @@ using System.Drawing.Design;
 
 namespace DalvaRix.Controls.Web
 {
-    [Designer(typeof(WebControlsDesigner))]
+    [Designer(typeof(ControlsDesigner))]
     [ToolboxData("<{0}:MyRepeater runat=server></{0}:MyRepeater>")]
     [DefaultProperty("Text")]
     public class MyRepeater : CompositeControl

@@ -17,7 +17,7 @@ namespace DalvaRix.Controls.Web
     [
     DefaultProperty("Text"),
     ToolboxData("<{0}:ProvinceAndCity runat=server></{0}:ProvinceAndCity>"),
-    Designer(typeof(System.Web.UI.Design.WebControls.WebControlsDesigner))
+    Designer(typeof(ControlsDesigner))
     ]
     public class ProvinceAndCity : System.Web.UI.WebControls.WebControl, IPostBackDataHandler
     {

@@ -16,7 +16,7 @@ namespace DalvaRix.Controls.Web
     [
     DefaultProperty("Text"),
     ToolboxData("<{0}:WebFileUpload  runat=server></{0}:WebFileUpload >"),
-    Designer(typeof(System.Web.UI.Design.WebControls.WebControlsDesigner))
+    Designer(typeof(ControlsDesigner))
     ]
     public class WebFileUpload : System.Web.UI.WebControls.WebControl, INamingContainer
     {
