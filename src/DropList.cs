@@ -459,7 +459,8 @@ namespace DalvaRix.Controls.Web
             }
             newText = sbl.ToString();
 
-            newSText = postCollection[this.Parent.ClientID + "$SText"];
+            EnsureChildControls();
+            newSText = postCollection[_SText.UniqueID];
 
             if (newText != string.Empty)
             {

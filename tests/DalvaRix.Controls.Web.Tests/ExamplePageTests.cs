@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DalvaRix.Controls.Web.Tests
@@ -7,6 +9,49 @@ namespace DalvaRix.Controls.Web.Tests
     /// <summary>Each control's job on the example's Default.aspx, run as ASP.NET runs it.</summary>
     public class ExamplePageTests
     {
+        private static Response Submit(params string[] fields)
+        {
+            string[] click = { "Submit", "Submit" };
+            return ExampleSite.Post(ExampleSite.Get("/Default.aspx"), click.Concat(fields).ToArray());
+        }
+
+        private static string ScriptSrc(Response page, string name)
+        {
+            Match m = Regex.Match(page.Body, "<script[^>]*src=\"([^\"]*)\"[^>]*>");
+            for (; m.Success; m = m.NextMatch())
+            {
+                Response script = ExampleSite.Get(m.Groups[1].Value);
+                if (script.Status == 200 && script.Body.Contains(name)) return script.Body;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void DropListKeepsThePostedValuesAndTexts()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            Assert.Contains("dropList.prototype.changelocation", ScriptSrc(page, "function dropList("));
+
+            Response back = Submit("DropList1_kind", "1", "DropList1_item", "2", "SText", "Fruit,Apple");
+            Assert.Contains("DropList: 1,2 / Fruit,Apple;", ExampleSite.TextOf(back, "Result"));
+            Assert.Contains("DropList1_dl.add('Fruit','0','1','true');", back.Body);
+            Assert.Contains("DropList1_dl.add('Apple','1','2','true');", back.Body);
+            Assert.Contains("DropList1_dl.add('Pear','1','3');", back.Body);
+        }
+
+        [Fact]
+        public void AreaDropListListsTheAreasAndKeepsTheChosenOnes()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            Assert.Contains("AreaDropList1_DP1_dl.add('广东省','86','440000');", page.Body);
+            Assert.Contains("AreaDropList1_DP1_dl.add('深圳市','440000','440300');", page.Body);
+            Assert.Contains("AreaDropList1_DP1_dl.add('福田区','440300','440304');", page.Body);
+
+            Response back = Submit("AreaDropList1_DP1_prov", "440000", "AreaDropList1_DP1_city", "440300",
+                "AreaDropList1_DP1_county", "440304", "AreaDropList1$SText", "广东省,深圳市,福田区");
+            Assert.Contains("AreaDropList: 440000,440300,440304 / 广东省,深圳市,福田区;", ExampleSite.TextOf(back, "Result"));
+        }
+
         [Fact]
         public void MyRepeaterShowsTheNameOfTheLinkPostedBack()
         {
