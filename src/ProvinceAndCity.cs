@@ -137,7 +137,7 @@ namespace DalvaRix.Controls.Web
 
                 for (int j = 0; j < ar.Count; j++)
                 {
-                    output.Write("<option value=\"\">" + ar[j] + "</option>");
+                    output.Write("<option value=\"" + parr[psel - 1] + ar[j] + "\"" + (Text == parr[psel - 1].ToString() + ar[j] ? " selected" : "") + ">" + ar[j] + "</option>");
                 }
             }
             output.Write("</select>");

@@ -53,6 +53,21 @@ namespace DalvaRix.Controls.Web.Tests
         }
 
         [Fact]
+        public void ProvinceAndCityKeepsTheChosenCityAcrossPostbacks()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            Assert.Contains("group[3][0]=new Option(\"请选择市\",\"广东\");", page.Body);
+            Assert.Contains("group[3][2]=new Option(\"深圳\",\"广东深圳\");", page.Body);
+            Assert.Contains("<option>江苏</option><option>浙江</option><option>广东</option>", page.Body);
+
+            Response back = Submit("PandC_p", "广东", "PandC", "广东深圳");
+            Assert.Contains("ProvinceAndCity: 广东深圳;", ExampleSite.TextOf(back, "Result"));
+
+            back = ExampleSite.Post(back, new[] { "Submit", "Submit" });
+            Assert.Contains("ProvinceAndCity: 广东深圳;", ExampleSite.TextOf(back, "Result"));
+        }
+
+        [Fact]
         public void MyRepeaterShowsTheNameOfTheLinkPostedBack()
         {
             Response page = ExampleSite.Get("/Default.aspx");
