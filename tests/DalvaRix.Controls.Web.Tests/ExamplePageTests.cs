@@ -67,6 +67,27 @@ namespace DalvaRix.Controls.Web.Tests
             Assert.Contains("ProvinceAndCity: 广东深圳;", ExampleSite.TextOf(back, "Result"));
         }
 
+        private static void AssertGif(string src)
+        {
+            Response image = ExampleSite.Get(src);
+            Assert.Equal(200, image.Status);
+            Assert.Equal("GIF89a", Encoding.ASCII.GetString(image.Bytes, 0, 6));
+        }
+
+        [Fact]
+        public void PopCalendarServesItsScriptAndIconAndReadsThePickedDate()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            Assert.NotNull(ScriptSrc(page, "function popUpCalendar("));
+            AssertGif(ExampleSite.Attr(Regex.Match(page.Body, "<img id=\"PopCalendar1_CImage1\"[^>]*>").Value, "src"));
+
+            Response back = Submit("PopCalendar1$CalendarText", "2026-12-13", "PopCalendar1$hiddenField", "2026-12-13");
+            Assert.Contains("PopCalendar: 2026-12-13 / 2026-12-13;", ExampleSite.TextOf(back, "Result"));
+
+            back = Submit("PopCalendar1$CalendarText", "no date", "PopCalendar1$hiddenField", "no date");
+            Assert.Contains("PopCalendar: no date / 0001-01-01;", ExampleSite.TextOf(back, "Result"));
+        }
+
         [Fact]
         public void MyRepeaterShowsTheNameOfTheLinkPostedBack()
         {
