@@ -4,3 +4,6 @@ using System.Web.UI;
 [assembly: WebResource("DalvaRix.Controls.Web.DropList.droplist.js", "text/javascript")]
 [assembly: WebResource("DalvaRix.Controls.Web.PopCalendar.js", "text/javascript")]
 [assembly: WebResource("DalvaRix.Controls.Web.PopCalendar.gif", "image/gif")]
+[assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.js", "text/javascript")]
+[assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.css", "text/css")]
+[assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.gif", "image/gif")]

@@ -15,13 +15,14 @@ namespace DalvaRix.Controls.Web.Tests
             return ExampleSite.Post(ExampleSite.Get("/Default.aspx"), click.Concat(fields).ToArray());
         }
 
-        private static string ScriptSrc(Response page, string name)
+        /// <summary>The body of the file that a tag of the page refers to (script src, link href) and that holds text.</summary>
+        private static string Served(Response page, string tag, string attr, string text)
         {
-            Match m = Regex.Match(page.Body, "<script[^>]*src=\"([^\"]*)\"[^>]*>");
-            for (; m.Success; m = m.NextMatch())
+            foreach (Match m in Regex.Matches(page.Body, "<" + tag + " [^>]*>"))
             {
-                Response script = ExampleSite.Get(m.Groups[1].Value);
-                if (script.Status == 200 && script.Body.Contains(name)) return script.Body;
+                string url = ExampleSite.Attr(m.Value, attr);
+                Response file = url == null ? null : ExampleSite.Get(url);
+                if (file != null && file.Status == 200 && file.Body.Contains(text)) return file.Body;
             }
             return null;
         }
@@ -30,7 +31,7 @@ namespace DalvaRix.Controls.Web.Tests
         public void DropListKeepsThePostedValuesAndTexts()
         {
             Response page = ExampleSite.Get("/Default.aspx");
-            Assert.Contains("dropList.prototype.changelocation", ScriptSrc(page, "function dropList("));
+            Assert.Contains("dropList.prototype.changelocation", Served(page, "script", "src", "function dropList("));
 
             Response back = Submit("DropList1_kind", "1", "DropList1_item", "2", "SText", "Fruit,Apple");
             Assert.Contains("DropList: 1,2 / Fruit,Apple;", ExampleSite.TextOf(back, "Result"));
@@ -78,7 +79,7 @@ namespace DalvaRix.Controls.Web.Tests
         public void PopCalendarServesItsScriptAndIconAndReadsThePickedDate()
         {
             Response page = ExampleSite.Get("/Default.aspx");
-            Assert.NotNull(ScriptSrc(page, "function popUpCalendar("));
+            Assert.NotNull(Served(page, "script", "src", "function popUpCalendar("));
             AssertGif(ExampleSite.Attr(Regex.Match(page.Body, "<img id=\"PopCalendar1_CImage1\"[^>]*>").Value, "src"));
 
             Response back = Submit("PopCalendar1$CalendarText", "2026-12-13", "PopCalendar1$hiddenField", "2026-12-13");
@@ -86,6 +87,17 @@ namespace DalvaRix.Controls.Web.Tests
 
             back = Submit("PopCalendar1$CalendarText", "no date", "PopCalendar1$hiddenField", "no date");
             Assert.Contains("PopCalendar: no date / 0001-01-01;", ExampleSite.TextOf(back, "Result"));
+        }
+
+        [Fact]
+        public void CalendarIconCallsItsScriptForTheBoundBoxAndServesItsFiles()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            string icon = Regex.Match(page.Body, "funShowCalendar\\('','DateBox','([^']+)',5,6\\)").Groups[1].Value;
+            Assert.NotEmpty(icon);
+            AssertGif(ExampleSite.Attr(Regex.Match(page.Body, "<img [^>]*id=\"" + icon + "\"[^>]*>").Value, "src"));
+            Assert.NotNull(Served(page, "script", "src", "function funShowCalendar("));
+            Assert.NotNull(Served(page, "link", "href", "#idCalendarBox"));
         }
 
         [Fact]
