@@ -54,7 +54,7 @@
 <p>PopCalendar: <dr:PopCalendar ID="PopCalendar1" runat="server" /></p>
 <div style="clear:both">CalendarIcon, ControlTips: <asp:TextBox ID="DateBox" runat="server" />
 <dr:CalendarIcon ID="CalendarIcon1" runat="server" ControlToBind="DateBox" />
-<dr:ControlTips ID="Tips1" runat="server" ControlToBind="DateBox" Text="Click the icon to pick a date" /></div>
+<dr:ControlTips ID="Tips1" runat="server" ControlToBind="DateBox" Text="点击右边的图标选择日期" /></div>
 <p>MyCheckBoxList: <dr:MyCheckBoxList ID="MyCheckBoxList1" runat="server" RepeatLayout="Flow">
 <asp:ListItem Value="a" Text="Apple" /><asp:ListItem Value="b" Text="Banana" /><asp:ListItem Value="c" Text="Cherry" />
 </dr:MyCheckBoxList></p>

@@ -7,3 +7,7 @@ using System.Web.UI;
 [assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.js", "text/javascript")]
 [assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.css", "text/css")]
 [assembly: WebResource("DalvaRix.Controls.Web.CalendarIcon.gif", "image/gif")]
+[assembly: WebResource("DalvaRix.Controls.Web.ControlTips.js", "text/javascript")]
+[assembly: WebResource("DalvaRix.Controls.Web.ControlTips.css", "text/css")]
+[assembly: WebResource("DalvaRix.Controls.Web.ControlTips.gif", "image/gif")]
+[assembly: WebResource("DalvaRix.Controls.Web.ControlTipsLine.gif", "image/gif")]

@@ -101,6 +101,22 @@ namespace DalvaRix.Controls.Web.Tests
         }
 
         [Fact]
+        public void ControlTipsBindsTheBoxToItsTipAndServesItsFiles()
+        {
+            Response page = ExampleSite.Get("/Default.aspx");
+            string box = Regex.Match(page.Body, "<input [^>]*id=\"DateBox\"[^>]*>").Value;
+            Assert.Equal("tipscontrolonfocus('DateBox','Tips_Tips1');", ExampleSite.Attr(box, "onfocus"));
+            Assert.Equal("document.getElementById('Tips_Tips1').style.display='none';", ExampleSite.Attr(box, "onblur"));
+            string tips = Regex.Match(page.Body, "<div id=\"Tips_Tips1\".*?</table>", RegexOptions.Singleline).Value;
+            Assert.Contains("<td class=\"TipsText\" colspan=\"3\">点击右边的图标选择日期</td>", tips);
+
+            AssertGif(Regex.Match(tips, "background-image:url\\('([^']*)'\\)").Groups[1].Value);
+            AssertGif(ExampleSite.Attr(Regex.Match(tips, "<img [^>]*>").Value, "src"));
+            Assert.NotNull(Served(page, "script", "src", "function tipscontrolonfocus("));
+            Assert.NotNull(Served(page, "link", "href", ".TipsText"));
+        }
+
+        [Fact]
         public void MyRepeaterShowsTheNameOfTheLinkPostedBack()
         {
             Response page = ExampleSite.Get("/Default.aspx");
