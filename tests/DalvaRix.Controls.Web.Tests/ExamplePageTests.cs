@@ -27,6 +27,13 @@ namespace DalvaRix.Controls.Web.Tests
             return null;
         }
 
+        private static void AssertGif(string src)
+        {
+            Response image = ExampleSite.Get(src);
+            Assert.Equal(200, image.Status);
+            Assert.Equal("GIF89a", Encoding.ASCII.GetString(image.Bytes, 0, 6));
+        }
+
         [Fact]
         public void DropListKeepsThePostedValuesAndTexts()
         {
@@ -66,13 +73,6 @@ namespace DalvaRix.Controls.Web.Tests
 
             back = ExampleSite.Post(back, new[] { "Submit", "Submit" });
             Assert.Contains("ProvinceAndCity: 广东深圳;", ExampleSite.TextOf(back, "Result"));
-        }
-
-        private static void AssertGif(string src)
-        {
-            Response image = ExampleSite.Get(src);
-            Assert.Equal(200, image.Status);
-            Assert.Equal("GIF89a", Encoding.ASCII.GetString(image.Bytes, 0, 6));
         }
 
         [Fact]

@@ -59,8 +59,6 @@ namespace DalvaRix.Controls.Web.Tests
                 Match chosen = null;
                 foreach (Match o in options)
                     if (chosen == null || o.Groups[1].Value.Contains("selected")) chosen = o;
-                if (chosen != null && !chosen.Groups[1].Value.Contains("selected"))
-                    chosen = options[0];
                 if (chosen != null)
                     form.Add(new KeyValuePair<string, string>(Attr(m.Value, "name"), Attr(chosen.Value, "value") ?? HttpUtility.HtmlDecode(chosen.Groups[2].Value)));
             }
@@ -115,11 +113,6 @@ namespace DalvaRix.Controls.Web.Tests
             worker.Done.WaitOne(30000);
             return worker.Response;
         }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
-        }
     }
 
     internal class Worker : SimpleWorkerRequest
@@ -141,7 +134,6 @@ namespace DalvaRix.Controls.Web.Tests
         public override string GetHttpVerbName() { return verb; }
         public override byte[] GetPreloadedEntityBody() { return body; }
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-        public override int ReadEntityBody(byte[] buffer, int size) { return 0; }
 
         public override string GetKnownRequestHeader(int index)
         {
