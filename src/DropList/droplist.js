@@ -1,7 +1,6 @@
 // Client side of DropList: cascading selects filled from the rows the control adds.
 // The page loads this file with charset="gb2312": keep it ASCII.
 function dropList(name, id, selects, topParentValue, useCookie) {
-    this.name = name;
     this.id = id;
     this.selects = selects.split(',');
     this.top = topParentValue;

@@ -98,7 +98,6 @@ namespace DalvaRix.Controls.Web.Tests
     public class Response
     {
         public int Status;
-        public string ContentType;
         public byte[] Bytes;
         public string Body { get { return Encoding.UTF8.GetString(Bytes); } }
     }
@@ -143,11 +142,6 @@ namespace DalvaRix.Controls.Web.Tests
         }
 
         public override void SendStatus(int statusCode, string statusDescription) { Response.Status = statusCode; }
-
-        public override void SendKnownResponseHeader(int index, string value)
-        {
-            if (index == HeaderContentType) Response.ContentType = value;
-        }
 
         public override void SendResponseFromMemory(byte[] data, int length) { output.Write(data, 0, length); }
 
