@@ -10,7 +10,8 @@ namespace DalvaRix.Controls.Web.Tests
 {
     /// <summary>
     /// Runs the example site's pages in-process as ASP.NET runs them (no server, no port), from a
-    /// copy of example/ with the built library and this assembly in its bin/.
+    /// copy of example/ (in the test's bin/, replaced on each run) with the built library and this
+    /// assembly in its bin/.
     /// </summary>
     public static class ExampleSite
     {
@@ -23,7 +24,8 @@ namespace DalvaRix.Controls.Web.Tests
             string top = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(top, "example")))
                 top = Path.GetDirectoryName(top.TrimEnd(Path.DirectorySeparatorChar));
-            Dir = Path.Combine(Path.GetTempPath(), "dalvarix-example-" + Guid.NewGuid().ToString("N"));
+            Dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example-site");
+            if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
             Directory.CreateDirectory(Path.Combine(Dir, "bin"));
             foreach (string file in Directory.GetFiles(Path.Combine(top, "example"), "*.*"))
                 File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
