@@ -13,6 +13,7 @@
         kinds.Rows.Add("4", "0", "Vegetable");
         kinds.Rows.Add("5", "4", "Carrot");
         kinds.Rows.Add("6", "4", "Cabbage");
+        kinds.Rows.Add("12", "4", "Lamb's lettuce");
         DropList1.ListDataTable = kinds;
         DropList1.SelectItems = "kind,item";
         DropList1.TextField = "Name";
@@ -40,7 +41,8 @@
                 + "; AreaDropList: " + AreaDropList1.Text + " / " + AreaDropList1.SText
                 + "; ProvinceAndCity: " + PandC.Text
                 + "; PopCalendar: " + PopCalendar1.Text + " / " + PopCalendar1.GetDateTime().ToString("yyyy-MM-dd")
-                + "; MyCheckBoxList: " + MyCheckBoxList1.SelectedValues + " / " + MyCheckBoxList1.SelectedTexts);
+                + "; MyCheckBoxList: " + MyCheckBoxList1.SelectedValues + " / " + MyCheckBoxList1.SelectedTexts
+                + "; WebFileUpload: " + WebFileUpload1.fileUrl);
         }
     }
 </script>

@@ -149,10 +149,9 @@ namespace DalvaRix.Controls.Web
             {
                 DataTable dtArea = null;
 
-                // The cache key uses only the control ID, so every instance with the same ID, on
-                // any page, shares one table. That table was built with whatever ShowLevel the
-                // first instance had.
-                if (GetCache(this.ID + "DropAreaDataTable") == null)
+                // The cache key uses the control ID and ShowLevel, so instances with the same ID
+                // and ShowLevel, on any page, share one table built with the rows of that level.
+                if (GetCache(this.ID + this.ShowLevel + "DropAreaDataTable") == null)
                 {
                     dtArea = new DataTable();
                     #region DataTable Column
@@ -241,11 +240,11 @@ namespace DalvaRix.Controls.Web
 
                     // Insert without an expiry, so the table stays until the cache evicts it or
                     // the application restarts.
-                    SetCache(this.ID + "DropAreaDataTable", dtArea);
+                    SetCache(this.ID + this.ShowLevel + "DropAreaDataTable", dtArea);
                 }
                 else
                 {
-                    dtArea = (DataTable)GetCache(this.ID + "DropAreaDataTable");
+                    dtArea = (DataTable)GetCache(this.ID + this.ShowLevel + "DropAreaDataTable");
                 }
 
                 return dtArea;

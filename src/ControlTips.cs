@@ -81,6 +81,7 @@ namespace DalvaRix.Controls.Web
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             // Each branch assigns onfocus and onblur in full, overwriting any handlers the bound
             // control already had. If the control is neither a WebControl nor an HtmlControl,
             // nothing is attached.
@@ -89,10 +90,9 @@ namespace DalvaRix.Controls.Web
                 //获得当前控件
                 WebControl boundControl = (WebControl)_BoundControl;
 
-                // The server ID is passed rather than ClientID, so the script only finds the
-                // element when the two match. The bubble's element ID is "Tips_" plus this
-                // control's ID.
-                boundControl.Attributes["onfocus"] = "tipscontrolonfocus('" + boundControl.ID + "','Tips_" + this.ID + "');";
+                // The ClientID is passed, so the script finds the element inside a naming
+                // container too. The bubble's element ID is "Tips_" plus this control's ID.
+                boundControl.Attributes["onfocus"] = "tipscontrolonfocus('" + boundControl.ClientID + "','Tips_" + this.ID + "');";
 
                 boundControl.Attributes["onblur"] = "document.getElementById('Tips_" + this.ID + "').style.display='none';";
 
@@ -100,7 +100,7 @@ namespace DalvaRix.Controls.Web
             if (BoundControl() is HtmlControl)
             {
                 HtmlControl boundControl = (HtmlControl)_BoundControl;
-                boundControl.Attributes["onfocus"] = "tipscontrolonfocus('" + boundControl.ID + "','Tips_" + this.ID + "');";
+                boundControl.Attributes["onfocus"] = "tipscontrolonfocus('" + boundControl.ClientID + "','Tips_" + this.ID + "');";
                 boundControl.Attributes["onblur"] = "document.getElementById('Tips_" + this.ID + "').style.display='none';";
             }
 

@@ -302,6 +302,7 @@ namespace DalvaRix.Controls.Web
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             RenderScript();
         }
 
@@ -357,13 +358,13 @@ namespace DalvaRix.Controls.Web
             {
                 for (int i = 0; i <= ListDataTable.Rows.Count - 1; i++)
                 {
-                    if (slction.IndexOf("," + ListDataTable.Rows[i][ValueField].ToString()) > -1)
+                    if ((slction + ",").IndexOf("," + ListDataTable.Rows[i][ValueField].ToString() + ",") > -1)
                     {
-                        output.Write(this.ClientID + "_dl.add('" + ListDataTable.Rows[i][TextField].ToString() + "','" + ListDataTable.Rows[i][ParentField].ToString() + "','" + ListDataTable.Rows[i][ValueField].ToString() + "','true');\r\n");
+                        output.Write(this.ClientID + "_dl.add('" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][TextField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ParentField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ValueField].ToString()) + "','true');\r\n");
                     }
                     else
                     {
-                        output.Write(this.ClientID + "_dl.add('" + ListDataTable.Rows[i][TextField].ToString() + "','" + ListDataTable.Rows[i][ParentField].ToString() + "','" + ListDataTable.Rows[i][ValueField].ToString() + "');\r\n");
+                        output.Write(this.ClientID + "_dl.add('" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][TextField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ParentField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ValueField].ToString()) + "');\r\n");
                     }
                 }
             }

@@ -86,6 +86,7 @@ namespace DalvaRix.Controls.Web
         /// <param name="e"></param>
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
 
             // Rebinds on every request from the table kept in ViewState, so the list is rebuilt
             // after a postback without the page binding it again.

@@ -100,6 +100,7 @@ namespace DalvaRix.Controls.Web
             {
                 // In read-only mode the value is taken from the hidden field, because a read-only
                 // TextBox does not keep changes the browser posts back.
+                this.EnsureChildControls();
                 if (this.ReadOnly == true)
                     return this.hiddenField.Value;
                 else
@@ -107,10 +108,14 @@ namespace DalvaRix.Controls.Web
             }
             set
             {
-                // The setter only writes ViewState. The children copy the value during
-                // CreateChildControls, so a set made after they are built does not reach them
-                // until the next request.
+                // The value is kept in ViewState, which the children copy during
+                // CreateChildControls; children already built take it here.
                 this.ViewState[this.UniqueID + "Text"] = value;
+                if (this.ChildControlsCreated)
+                {
+                    textBox.Text = value;
+                    hiddenField.Value = value;
+                }
             }
         }
 
@@ -171,6 +176,7 @@ namespace DalvaRix.Controls.Web
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             // Registered by resource name, so the script is included only once however many
             // calendars are on the page.
             this.Page.ClientScript.RegisterClientScriptResource(this.GetType(), "DalvaRix.Controls.Web.PopCalendar.js");
@@ -214,6 +220,7 @@ namespace DalvaRix.Controls.Web
         /// <returns></returns>
         public string GetText()
         {
+            this.EnsureChildControls();
             if (this.ReadOnly == true)
                 return this.hiddenField.Value;
             else
@@ -226,9 +233,8 @@ namespace DalvaRix.Controls.Web
         /// <param name="value"></param>
         public void SetTextBox(string value)
         {
-            // Behaves like the Text setter: the value is stored in ViewState and only reaches the
-            // children the next time they are created.
-            this.ViewState[this.UniqueID + "Text"] = value;
+            // Behaves like the Text setter.
+            this.Text = value;
         }
 
         /// <summary>
@@ -239,9 +245,9 @@ namespace DalvaRix.Controls.Web
         {
             try
             {
-                // Reads the text box even in read-only mode, when Text reads the hidden field
-                // instead. Any value that cannot be parsed gives DateTime.MinValue.
-                return Convert.ToDateTime(this.textBox.Text);
+                // Reads Text, so in read-only mode the date comes from the hidden field. Any value
+                // that cannot be parsed gives DateTime.MinValue.
+                return Convert.ToDateTime(this.Text);
             }
             catch
             {

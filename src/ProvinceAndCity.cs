@@ -124,7 +124,7 @@ namespace DalvaRix.Controls.Web
 
             
             output.Write("&nbsp;&nbsp;");
-            output.Write("<select id=\"" + ID + "\" name=\"" + ID + "\"" );
+            output.Write("<select id=\"" + ID + "\" name=\"" + UniqueID + "\"" );
             if (CssClass != "")
             {
                 output.Write(" class=\"" + CssClass + "\"");

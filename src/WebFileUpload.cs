@@ -280,6 +280,15 @@ namespace DalvaRix.Controls.Web
                 {
                     flag = false;
                 }
+
+                //不保存的文件不留下其信息
+                if (!flag)
+                {
+                    fileName = string.Empty;
+                    fileType = string.Empty;
+                    fileSize = 0;
+                    fileUrl = string.Empty;
+                }
             }
 
             if (flag)

@@ -27,6 +27,24 @@ namespace DalvaRix.Controls.Web.Tests
             return null;
         }
 
+        /// <summary>GET of a page whose controls sit in a master page's content, a naming container.</summary>
+        private static Response Nested()
+        {
+            ExampleSite.Get("/Default.aspx");
+            string master = Path.Combine(ExampleSite.Dir, "Nested.master");
+            if (!File.Exists(master))
+            {
+                File.WriteAllText(master, "<%@ Master Language=\"C#\" %><html><head runat=\"server\"></head><body>"
+                    + "<form runat=\"server\"><asp:ContentPlaceHolder ID=\"Main\" runat=\"server\" /></form></body></html>");
+                File.WriteAllText(Path.Combine(ExampleSite.Dir, "Nested.aspx"), "<%@ Page Language=\"C#\" MasterPageFile=\"~/Nested.master\" %>"
+                    + "<script runat=\"server\">void Page_Load(object s, EventArgs e) { if (Cal.Text == \"\") Cal.Text = \"2026-12-31\"; }</script>"
+                    + "<asp:Content ContentPlaceHolderID=\"Main\" runat=\"server\"><dr:AreaDropList ID=\"AreaDropList1\" runat=\"server\" ShowLevel=\"1\" />"
+                    + "<dr:ProvinceAndCity ID=\"PandC\" runat=\"server\" /><dr:PopCalendar ID=\"Cal\" runat=\"server\" />"
+                    + "<asp:TextBox ID=\"Box\" runat=\"server\" /><dr:ControlTips ID=\"Tips\" runat=\"server\" ControlToBind=\"Box\" /></asp:Content>");
+            }
+            return ExampleSite.Get("/Nested.aspx");
+        }
+
         private static void AssertGif(string src)
         {
             Response image = ExampleSite.Get(src);
@@ -40,11 +58,11 @@ namespace DalvaRix.Controls.Web.Tests
             Response page = ExampleSite.Get("/Default.aspx");
             Assert.Contains("dropList.prototype.changelocation", Served(page, "script", "src", "function dropList("));
 
-            Response back = Submit("DropList1_kind", "1", "DropList1_item", "2", "SText", "Fruit,Apple");
-            Assert.Contains("DropList: 1,2 / Fruit,Apple;", ExampleSite.TextOf(back, "Result"));
-            Assert.Contains("DropList1_dl.add('Fruit','0','1','true');", back.Body);
-            Assert.Contains("DropList1_dl.add('Apple','1','2','true');", back.Body);
-            Assert.Contains("DropList1_dl.add('Pear','1','3');", back.Body);
+            Response back = Submit("DropList1_kind", "4", "DropList1_item", "12", "SText", "Vegetable,Lamb's lettuce");
+            Assert.Contains("DropList: 4,12 / Vegetable,Lamb's lettuce;", ExampleSite.TextOf(back, "Result"));
+            Assert.Contains("DropList1_dl.add('Vegetable','0','4','true');", back.Body);
+            Assert.Contains("DropList1_dl.add('Lamb\\u0027s lettuce','4','12','true');", back.Body);
+            Assert.Contains("DropList1_dl.add('Fruit','0','1');", back.Body);
         }
 
         [Fact]
@@ -58,6 +76,10 @@ namespace DalvaRix.Controls.Web.Tests
             Response back = Submit("AreaDropList1_DP1_prov", "440000", "AreaDropList1_DP1_city", "440300",
                 "AreaDropList1_DP1_county", "440304", "AreaDropList1$SText", "广东省,深圳市,福田区");
             Assert.Contains("AreaDropList: 440000,440300,440304 / 广东省,深圳市,福田区;", ExampleSite.TextOf(back, "Result"));
+
+            Response provinces = Nested();
+            Assert.Contains("_DP1_dl.add('广东省','86','440000');", provinces.Body);
+            Assert.DoesNotContain("'深圳市','440000','440300'", provinces.Body);
         }
 
         [Fact]
@@ -73,6 +95,10 @@ namespace DalvaRix.Controls.Web.Tests
 
             back = ExampleSite.Post(back, new[] { "Submit", "Submit" });
             Assert.Contains("ProvinceAndCity: 广东深圳;", ExampleSite.TextOf(back, "Result"));
+
+            Response nested = Nested();
+            string city = ExampleSite.Attr(Regex.Match(nested.Body, "<select id=\"PandC\"[^>]*>").Value, "name");
+            Assert.Contains("<option value=\"广东深圳\" selected>", ExampleSite.Post(nested, new[] { city, "广东深圳" }).Body);
         }
 
         [Fact]
@@ -82,11 +108,13 @@ namespace DalvaRix.Controls.Web.Tests
             Assert.NotNull(Served(page, "script", "src", "function popUpCalendar("));
             AssertGif(ExampleSite.Attr(Regex.Match(page.Body, "<img id=\"PopCalendar1_CImage1\"[^>]*>").Value, "src"));
 
-            Response back = Submit("PopCalendar1$CalendarText", "2026-12-13", "PopCalendar1$hiddenField", "2026-12-13");
+            Response back = Submit("PopCalendar1$hiddenField", "2026-12-13");
             Assert.Contains("PopCalendar: 2026-12-13 / 2026-12-13;", ExampleSite.TextOf(back, "Result"));
 
             back = Submit("PopCalendar1$CalendarText", "no date", "PopCalendar1$hiddenField", "no date");
             Assert.Contains("PopCalendar: no date / 0001-01-01;", ExampleSite.TextOf(back, "Result"));
+
+            Assert.Equal("2026-12-31", ExampleSite.Attr(Regex.Match(Nested().Body, "<input [^>]*Cal\\$CalendarText[^>]*>").Value, "value"));
         }
 
         [Fact]
@@ -114,6 +142,9 @@ namespace DalvaRix.Controls.Web.Tests
             AssertGif(ExampleSite.Attr(Regex.Match(tips, "<img [^>]*>").Value, "src"));
             Assert.NotNull(Served(page, "script", "src", "function tipscontrolonfocus("));
             Assert.NotNull(Served(page, "link", "href", ".TipsText"));
+
+            string nestedBox = Regex.Match(Nested().Body, "<input [^>]*Main\\$Box[^>]*>").Value;
+            Assert.Equal("tipscontrolonfocus('" + ExampleSite.Attr(nestedBox, "id") + "','Tips_Tips');", ExampleSite.Attr(nestedBox, "onfocus"));
         }
 
         [Fact]
@@ -137,10 +168,12 @@ namespace DalvaRix.Controls.Web.Tests
             Response back = ExampleSite.Post(page, click, "dot.gif", gif);
             Assert.Equal("上传成功", ExampleSite.TextOf(back, "WebFileUpload1_Label1"));
             Assert.Equal(gif, File.ReadAllBytes(Path.Combine(ExampleSite.Dir, "upload", "dot.gif")));
+            Assert.EndsWith("; WebFileUpload: ~/upload/dot.gif", ExampleSite.TextOf(back, "Result"));
 
             back = ExampleSite.Post(page, click, "run.exe", gif);
             Assert.Equal("上传失败，格式或大小不允许", ExampleSite.TextOf(back, "WebFileUpload1_Label1"));
             Assert.False(File.Exists(Path.Combine(ExampleSite.Dir, "upload", "run.exe")));
+            Assert.EndsWith("; WebFileUpload: ", ExampleSite.TextOf(back, "Result"));
 
             back = ExampleSite.Post(page, click);
             Assert.Equal("上传失败，格式或大小不允许", ExampleSite.TextOf(back, "WebFileUpload1_Label1"));

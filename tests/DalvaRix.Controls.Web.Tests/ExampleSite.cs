@@ -42,9 +42,9 @@ namespace DalvaRix.Controls.Web.Tests
         }
 
         /// <summary>
-        /// Submits the page's form as a browser does: its hidden and text inputs, checked boxes and
-        /// each select's chosen option, with the given fields (name, value, ...) in their place,
-        /// and an optional file for WebFileUpload.
+        /// Submits the page's form to its action as a browser does: its hidden and text inputs,
+        /// checked boxes and each select's chosen option, with the given fields (name, value, ...)
+        /// in their place, and an optional file for WebFileUpload.
         /// </summary>
         public static Response Post(Response page, string[] fields, string fileName = null, byte[] file = null)
         {
@@ -79,7 +79,8 @@ namespace DalvaRix.Controls.Web.Tests
                 + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
             if (file != null) body.Write(file, 0, file.Length);
             write("\r\n--" + boundary + "--\r\n");
-            return host.Value.Process("POST", "Default.aspx", "", "multipart/form-data; boundary=" + boundary, body.ToArray());
+            string action = Attr(Regex.Match(page.Body, "<form [^>]*>").Value, "action");
+            return host.Value.Process("POST", action.TrimStart('.', '/'), "", "multipart/form-data; boundary=" + boundary, body.ToArray());
         }
 
         /// <summary>The value of an attribute in a tag, HTML-decoded, or null when the tag has none.</summary>
