@@ -34,7 +34,7 @@ namespace DalvaRix.Controls.Web
         /// </summary>
         private string IconImageUrl//获取绑定图片链接地址
         {
-            get { return this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "DalvaRix.Controls.Web.CalendarIcon.gif");; }
+            get { return this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "DalvaRix.Controls.Web.CalendarIcon.gif"); }
         }
 
         private System.Web.UI.Control _BoundControl;
@@ -68,7 +68,7 @@ namespace DalvaRix.Controls.Web
         /// <returns>日历控件脚本链接地址</returns>
         private string GetJsUrl()
         {
-            return this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "DalvaRix.Controls.Web.CalendarIcon.js");;
+            return this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "DalvaRix.Controls.Web.CalendarIcon.js");
         }
         #endregion
 
@@ -89,7 +89,7 @@ namespace DalvaRix.Controls.Web
             cssLink.Attributes.Add("type", "text/css");
             this.Page.Header.Controls.Add(cssLink);
 
-            this.Page.Header.Controls.Add(new LiteralControl("<script type=\"text/javascript\" src=\"" + GetJsUrl().ToString() + "\" charset=\"gb2312\"></script>"));
+            this.Page.Header.Controls.Add(new LiteralControl("<script type=\"text/javascript\" src=\"" + GetJsUrl() + "\" charset=\"gb2312\"></script>"));
         }
 
         protected override void RenderContents(HtmlTextWriter output)
