@@ -7,14 +7,11 @@ namespace DalvaRix.Controls.Web
     {
         public override string GetDesignTimeHtml()
         {
-            string result;
-            var self = (System.Web.UI.Control)this.Component;
             System.Text.StringBuilder content = new System.Text.StringBuilder();
             // Designer preview: a fixed placeholder box with the same size and text whatever the
             // control's properties are.
             content.AppendFormat("<span style=\"display:block; text-align:center; font-size:14px; font-family: Arial; background-color: #eeeeee; padding:2px; border: #cccccc dotted 2px; width:160px; height:30px;line-height:30px;\">PageTitleTips-JavaCript</span>");
-            result=content.ToString();
-            return result;
+            return content.ToString();
         }
         /// <summary>
         /// Returning false stops the design surface from resizing the preview.
