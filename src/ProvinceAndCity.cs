@@ -192,11 +192,11 @@ namespace DalvaRix.Controls.Web
 
         public virtual bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
-            string str = this.Text;
-            string str2 = postCollection[postDataKey];
-            if ((str == null) || !str.Equals(str2))
+            string oldText = this.Text;
+            string newText = postCollection[postDataKey];
+            if ((oldText == null) || !oldText.Equals(newText))
             {
-                this.Text = str2;
+                this.Text = newText;
                 return true;
             }
             return false;
