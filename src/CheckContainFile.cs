@@ -39,9 +39,9 @@ namespace DalvaRix.Controls.Web
         /// <summary>
         /// 检查当前页面是否存在AppendJsFile
         /// </summary>
-        /// <param name="cssUrl"></param>
+        /// <param name="jsUrl"></param>
         /// <returns></returns>
-        public static bool CheckContainJsFile(string cssUrl, Page page)
+        public static bool CheckContainJsFile(string jsUrl, Page page)
         {
             bool exist = false;
             ControlCollection controls = page.Header.Controls;
@@ -52,7 +52,7 @@ namespace DalvaRix.Controls.Web
                 if (controls[i].GetType() == typeof(LiteralControl))
                 {
                     LiteralControl link = (LiteralControl)controls[i];
-                    if (link.Text.IndexOf(cssUrl) != -1 )
+                    if (link.Text.IndexOf(jsUrl) != -1 )
                     {
                         exist = true;
                         break;
