@@ -265,8 +265,7 @@ namespace DalvaRix.Controls.Web
                 fileSize = seaFileUpload1.PostedFile.ContentLength;
                 fileUrl = fileUploadPath + fileName;
 
-                string fa = fileAllowed;
-                string[] fa_list = fa.Split(',');
+                string[] fa_list = fileAllowed.Split(',');
 
                 for (int i = 0; i < fa_list.Length; i++)
                 {
