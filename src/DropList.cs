@@ -329,7 +329,7 @@ namespace DalvaRix.Controls.Web
             string itemstring = string.Empty;
 
             string[] shlist = Text.Split(',');//保存的gselect是用,分隔的
-            string slction = string.Empty;
+            string selection = string.Empty;
 
             if (selectitemlist.Length > 0)
             {
@@ -351,14 +351,14 @@ namespace DalvaRix.Controls.Web
             {
                 for (int i = 0; i <= shlist.Length - 1; i++)
                 {
-                    slction = slction + "," + shlist[i];
+                    selection = selection + "," + shlist[i];
                 }
             }
             if (ListDataTable.Rows.Count > 0)
             {
                 for (int i = 0; i <= ListDataTable.Rows.Count - 1; i++)
                 {
-                    if ((slction + ",").IndexOf("," + ListDataTable.Rows[i][ValueField].ToString() + ",") > -1)
+                    if ((selection + ",").IndexOf("," + ListDataTable.Rows[i][ValueField].ToString() + ",") > -1)
                     {
                         output.Write(this.ClientID + "_dl.add('" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][TextField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ParentField].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[i][ValueField].ToString()) + "','true');\r\n");
                     }
