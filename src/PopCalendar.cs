@@ -220,11 +220,8 @@ namespace DalvaRix.Controls.Web
         /// <returns></returns>
         public string GetText()
         {
-            this.EnsureChildControls();
-            if (this.ReadOnly == true)
-                return this.hiddenField.Value;
-            else
-                return this.textBox.Text;
+            // Behaves like the Text getter.
+            return this.Text;
         }
 
         /// <summary>
