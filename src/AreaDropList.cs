@@ -151,7 +151,8 @@ namespace DalvaRix.Controls.Web
 
                 // The cache key uses the control ID and ShowLevel, so instances with the same ID
                 // and ShowLevel, on any page, share one table built with the rows of that level.
-                if (GetCache(this.ID + this.ShowLevel + "DropAreaDataTable") == null)
+                string cacheKey = this.ID + this.ShowLevel + "DropAreaDataTable";
+                if (GetCache(cacheKey) == null)
                 {
                     dtArea = new DataTable();
                     #region DataTable Column
@@ -240,11 +241,11 @@ namespace DalvaRix.Controls.Web
 
                     // Insert without an expiry, so the table stays until the cache evicts it or
                     // the application restarts.
-                    SetCache(this.ID + this.ShowLevel + "DropAreaDataTable", dtArea);
+                    SetCache(cacheKey, dtArea);
                 }
                 else
                 {
-                    dtArea = (DataTable)GetCache(this.ID + this.ShowLevel + "DropAreaDataTable");
+                    dtArea = (DataTable)GetCache(cacheKey);
                 }
 
                 return dtArea;
